@@ -50,6 +50,10 @@ namespace EvveDor.Pico.Tests
             Assert.True(biz.Eliminar<ReporteParam>(x => x.ReporteId == reporte.Id).IsSuccess);
             Assert.Empty(biz.ObtenerLista<ReporteParam>(x => x.ReporteId == reporte.Id).Data);
             Assert.False(biz.Obtener<Usuario>(Guid.NewGuid()).IsSuccess);
+
+            var vista = new Vista { Id = Guid.NewGuid(), Nombre = "V1", Tipo = "TASK", HoraInicioEjecucion = new TimeSpan(8, 30, 0), FechaCreacion = DateTime.Now, FechaModificacion = DateTime.Now, Propietario = Master };
+            Assert.True(biz.Insertar(vista).IsSuccess);
+            Assert.Equal(new TimeSpan(8, 30, 0), biz.Obtener<Vista>(vista.Id).Data.HoraInicioEjecucion);
         }
 
         [Fact]
