@@ -9,6 +9,12 @@ namespace Google.Cloud.RecaptchaEnterprise.V1
     {
         public string Parent { get; set; } = "";
         public Assessment Assessment { get; set; }
+
+        public ProjectName ParentAsProjectName
+        {
+            get => string.IsNullOrEmpty(Parent) ? null : ProjectName.Parse(Parent);
+            set => Parent = value?.ToString() ?? "";
+        }
     }
 
     public sealed class Event : StandInMessage<Event>

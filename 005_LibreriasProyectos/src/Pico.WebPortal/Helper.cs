@@ -16,6 +16,7 @@ using System.Net.Mail;
 using SqlKata.Compilers;
 using SqlKata;
 using SqlKata.Execution;
+using Query = SqlKata.Query;
 
 namespace EvveDor.Pico.WebPortal
 {

@@ -14,5 +14,7 @@ namespace EvveDor.Framework
 
         public string Name { get; set; }
         public string Value { get; set; }
+        public System.Guid Id { get; set; }
+        public int Tag { get; set; }
     }
 }

@@ -1,6 +1,4 @@
 using EvveDor.Framework;
-using EvveDor.Framework.Api;
-using EvveDor.Framework.SalesForce;
 using EvveDor.Pico.Biz;
 using EvveDor.Pico.Entities;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using EvveDor.Framework;
-using EvveDor.Pico.Entities.Constantes;
 using EvveDor.Pico.WebPortal.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="EvveDor.Pico.WebPortal.MvcApplication" Language="C#" %>
