@@ -305,7 +305,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             var claims = new List<Claim>();
             claims.Add(new Claim(ClaimTypes.NameIdentifier, logOnInfo.Id));
             claims.Add(new Claim("UsuarioId", logOnInfo.Id));
-            claims.Add(new Claim("PerfilId", logOnInfo.PerfilId));
+            claims.Add(new Claim("PerfilId", logOnInfo.PerfilId ?? Guid.Empty.ToString()));
             claims.Add(new Claim(ClaimTypes.Name, logOnInfo.NombreCompleto));
             claims.Add(new Claim(ClaimTypes.Email, logOnInfo.Usuario));
             claims.Add(new Claim("EsAdministrador", logOnInfo.EsAdministrador.ToString()));
@@ -456,7 +456,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         {
             // Solicitar una redireccion al proveedor de inicio de sesión externo
             AuthenticationProperties Props = new AuthenticationProperties();
-            Props.RedirectUri = Url.Action("Externo", "Acceso", new { ReturnUrl = returnUrl });
+            Props.RedirectUri = Url.Action("ExternalLoginCallback", "Acceso", new { ReturnUrl = returnUrl });
             HttpContext.GetOwinContext().Authentication.Challenge(Props, provider);
             return new HttpUnauthorizedResult();
         }
