@@ -5,6 +5,9 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
 
+// The tests share one running site, and some restart it (Sitio.Ajustes): one at a time
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace EvveDor.Pico.Tests
 {
     // A browser on the site that start.sh serves (127.0.0.1:8080): cookies, anti-forgery tokens, redirects shown

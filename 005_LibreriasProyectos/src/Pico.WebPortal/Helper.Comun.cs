@@ -87,6 +87,9 @@ namespace EvveDor.Pico.WebPortal
                 {
                     mensaje.Attachments.Add(new Attachment(new MemoryStream(Convert.FromBase64String(adjunto.Content)), adjunto.Name));
                 }
+                // Mono's SmtpClient reads the host but not the delivery method from the configuration
+                cliente.DeliveryMethod = smtp.DeliveryMethod;
+                cliente.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
                 if (enableSsl) cliente.EnableSsl = true;
                 cliente.Send(mensaje);
                 return true;

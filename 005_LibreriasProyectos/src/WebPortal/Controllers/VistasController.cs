@@ -463,7 +463,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                     if (resp.Data.DisponibleConSesion && !User.Identity.IsAuthenticated)
                     {
                         //Redirijo al login con ReturnURL
-                        Response.Redirect("/Acceso/Login?ReturnUrl=%2FVistas%2F"+ actionName);
+                        { Response.Redirect("/Acceso/Login?ReturnUrl=%2FVistas%2F"+ actionName, false); return; }
                     }
                 }
 

@@ -241,7 +241,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 }
             }
 
-            ViewBag.Data = plist;
+            TempData["Data"] = plist;
 
             return RedirectToAction(vista, "Vistas");
         }
