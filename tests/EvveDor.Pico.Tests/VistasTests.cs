@@ -123,6 +123,8 @@ namespace EvveDor.Pico.Tests
             sitio.Get("/Vistas/" + vista.Nombre + "?color=rojo");
             Assert.Contains("nivel=2", sitio.Ultima);
             Assert.Contains("color=rojo", sitio.Ultima);
+            sitio.Post("/Vistas/CambiarAcceso", new Dictionary<string, string> { ["VistaId"] = vista.Id.ToString(), ["UsuarioId"] = Guid.Empty.ToString(), ["Acceso"] = "4" }, "/Vistas/Detalle/" + vista.Id);
+            Assert.Contains("nivel=4", sitio.Get("/Vistas/" + vista.Nombre).Content.ReadAsStringAsync().Result);
 
             vista.DisponibleConSesion = true;
             new CatalogosBiz().Actualizar(vista);
