@@ -67,7 +67,7 @@ while (true)
                 ctx.Response.OutputStream.Write(evaluacion);
                 ctx.Response.Close();
             }
-            else Responder(ctx, 404, "text/plain", "no encontrado");
+            else Responder(ctx, 404, "application/json", "{\"mensaje\":\"no encontrado\"}");
         }
     }
     catch (Exception ex)

@@ -8,7 +8,10 @@ namespace EvveDor.Utilities
     {
         public static Response Chat(string sentence, string APIKEY)
         {
-            ChatClient client = new ChatClient(model: "gpt-3.5-turbo", APIKEY);
+            // El servicio por omisión es el de OpenAI; el ajuste OpenAIEndpoint apunta a otro compatible
+            var endpoint = System.Configuration.ConfigurationManager.AppSettings["OpenAIEndpoint"];
+            ChatClient client = string.IsNullOrEmpty(endpoint) ? new ChatClient(model: "gpt-3.5-turbo", APIKEY)
+                : new ChatClient("gpt-3.5-turbo", new System.ClientModel.ApiKeyCredential(APIKEY), new OpenAIClientOptions { Endpoint = new System.Uri(endpoint) });
             ChatCompletion choice = client.CompleteChat(sentence);
             var content = choice.Content[0].Text;
             var res = new Response { IsSuccess = true, Value = content };
