@@ -14,7 +14,7 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
     private bool _enProcedimiento;
     private SqliteConnection _db;
     private TSql _tsql;
-    private static readonly byte[] Transaccion = BitConverter.GetBytes(1L);
+    private static readonly byte[] DescriptorTransaccion = BitConverter.GetBytes(1L);
 
     public static SqliteConnection Abrir(string archivo)
     {
@@ -96,7 +96,7 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
             case 0x10: Login(datos); break;
             case 0x01: Lote(datos); break;
             case 0x03: Rpc(datos); break;
-            case 0x0E: Transaccion_(datos); break;
+            case 0x0E: Transaccion(datos); break;
             case 0x06: _salida.Done(0xFD, 0x20, 0, 0); break;
             default: _salida.Error("Tipo de paquete TDS no soportado: " + tipo); _salida.Done(0xFD, 0x02, 0, 0); break;
         }
@@ -185,7 +185,7 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
         }
     }
 
-    private void Transaccion_(byte[] datos)
+    private void Transaccion(byte[] datos)
     {
         var lector = new Lector(datos);
         lector.SaltarEncabezados();
@@ -194,15 +194,15 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
         {
             case 5:
                 Sql("BEGIN");
-                _salida.EnvChangeBytes(8, Transaccion, Array.Empty<byte>());
+                _salida.EnvChangeBytes(8, DescriptorTransaccion, Array.Empty<byte>());
                 break;
             case 7:
                 Sql("COMMIT");
-                _salida.EnvChangeBytes(9, Array.Empty<byte>(), Transaccion);
+                _salida.EnvChangeBytes(9, Array.Empty<byte>(), DescriptorTransaccion);
                 break;
             case 8:
                 if (!_db.AutoCommit()) Sql("ROLLBACK");
-                _salida.EnvChangeBytes(10, Array.Empty<byte>(), Transaccion);
+                _salida.EnvChangeBytes(10, Array.Empty<byte>(), DescriptorTransaccion);
                 break;
         }
         _salida.Done(0xFD, 0, 0, 0);
