@@ -122,10 +122,7 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
         _db = Abrir(archivo);
         _tsql = new TSql(_db, baseDatos);
         _salida.EnvChange(1, baseDatos, "master");
-        var colacion = new Escritor();
-        colacion.U8(7); colacion.U8(5); colacion.Bytes(Escritor.Collation); colacion.U8(0);
-        var c = colacion.ToArray();
-        _salida.U8(0xE3); _salida.U16(c.Length); _salida.Bytes(c);
+        _salida.EnvChangeBytes(7, Escritor.Collation, Array.Empty<byte>());
         _salida.EnvChange(4, TamPaquete.ToString(), TamPaquete.ToString());
         _salida.LoginAck();
         _salida.Done(0xFD, 0, 0, 0);

@@ -14,6 +14,8 @@ namespace EvveDor.Pico.Tests
     public sealed class Sitio
     {
         public const string Base = "http://127.0.0.1:8080";
+        // The site root in this checkout (the tests run from bin/Debug/net48)
+        public static readonly string Raiz = System.IO.Path.GetFullPath("../../../../../005_LibreriasProyectos/src/EvveDor.Pico/EvveDor.Pico.WebPortal/");
         private readonly HttpClient _http;
         public string Ultima { get; private set; } = "";
 
@@ -53,11 +55,10 @@ namespace EvveDor.Pico.Tests
         // Settings that override Web.config's appSettings (Pico.config beside it); the touch restarts the application
         public static void Ajustes(string xml)
         {
-            var raiz = System.IO.Path.GetFullPath("../../../../../005_LibreriasProyectos/src/EvveDor.Pico/EvveDor.Pico.WebPortal/");
-            var archivo = raiz + "Pico.config";
+            var archivo = Raiz + "Pico.config";
             if (xml == null) System.IO.File.Delete(archivo);
             else System.IO.File.WriteAllText(archivo, "<appSettings>" + xml + "</appSettings>");
-            System.IO.File.SetLastWriteTimeUtc(raiz + "Web.config", DateTime.UtcNow);
+            System.IO.File.SetLastWriteTimeUtc(Raiz + "Web.config", DateTime.UtcNow);
             Thread.Sleep(3000);
             new Sitio().Get("/Home/AuthIndex");
         }

@@ -15,7 +15,7 @@ namespace EvveDor.Pico.Tests
     // J9-J14 over HTTP on the running site
     public class VistasTests
     {
-        private const string Sitio_ = "../../../../../005_LibreriasProyectos/src/EvveDor.Pico/EvveDor.Pico.WebPortal/";
+        private static readonly string Sitio_ = Sitio.Raiz;
 
         private static Vista Nueva(Sitio sitio, string tipo, string nombre)
         {
