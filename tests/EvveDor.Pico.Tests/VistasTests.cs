@@ -95,7 +95,15 @@ namespace EvveDor.Pico.Tests
                 var vista = Nueva(sitio, "VISTA", "Inicio " + Guid.NewGuid().ToString("N").Substring(0, 6));
                 sitio.Post("/Vistas/Detalle", new Dictionary<string, string> { ["Id"] = vista.Id.ToString(), ["Etiqueta"] = "Inicio", ["UsarComoInicio"] = "true" }, "/Vistas/Detalle/" + vista.Id);
                 Contenido(sitio, vista, "<p>Portada propia</p>");
-                Assert.Contains("Portada propia", sitio.Get("/").Content.ReadAsStringAsync().Result);
+                // The host hears of the rewritten Index.cshtml asynchronously: ask again for a few seconds.
+                var portada = sitio.Get("/").Content.ReadAsStringAsync().Result;
+                var espera = System.Diagnostics.Stopwatch.StartNew();
+                while (!portada.Contains("Portada propia") && espera.Elapsed.TotalSeconds < 5)
+                {
+                    System.Threading.Thread.Sleep(250);
+                    portada = sitio.Get("/").Content.ReadAsStringAsync().Result;
+                }
+                Assert.Contains("Portada propia", portada);
             }
             finally
             {
