@@ -96,14 +96,14 @@ namespace EvveDor.Pico.Tests
                 sitio.Post("/Vistas/Detalle", new Dictionary<string, string> { ["Id"] = vista.Id.ToString(), ["Etiqueta"] = "Inicio", ["UsarComoInicio"] = "true" }, "/Vistas/Detalle/" + vista.Id);
                 Contenido(sitio, vista, "<p>Portada propia</p>");
                 // The host hears of the rewritten Index.cshtml asynchronously: ask again for a few seconds.
-                var portada = sitio.Get("/").Content.ReadAsStringAsync().Result;
+                sitio.Get("/");
                 var espera = System.Diagnostics.Stopwatch.StartNew();
-                while (!portada.Contains("Portada propia") && espera.Elapsed.TotalSeconds < 5)
+                while (!sitio.Ultima.Contains("Portada propia") && espera.Elapsed.TotalSeconds < 5)
                 {
                     System.Threading.Thread.Sleep(250);
-                    portada = sitio.Get("/").Content.ReadAsStringAsync().Result;
+                    sitio.Get("/");
                 }
-                Assert.Contains("Portada propia", portada);
+                Assert.Contains("Portada propia", sitio.Ultima);
             }
             finally
             {
