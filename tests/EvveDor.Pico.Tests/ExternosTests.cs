@@ -58,7 +58,14 @@ namespace EvveDor.Pico.Tests
         {
             var fabrica = new ChannelFactory<IConectorWcf>(new BasicHttpBinding(), Sitio.Base + "/WCF/ConectorWcf.svc");
             var canal = fabrica.CreateChannel();
-            canal.DoWork();
+            // Calls to the service must leave no transaction behind on the site's threads: later writes are saved
+            for (var i = 0; i < 15; i++)
+            {
+                canal.DoWork();
+                canal.DoWork();
+                var sitio = new Sitio().Login();
+                Assert.NotNull(VistasTests.Nueva(sitio, "VISTA", "Tras WCF " + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            }
             ((ICommunicationObject)canal).Close();
         }
 

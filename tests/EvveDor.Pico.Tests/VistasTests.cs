@@ -17,7 +17,7 @@ namespace EvveDor.Pico.Tests
     {
         private static readonly string Sitio_ = Sitio.Raiz;
 
-        private static Vista Nueva(Sitio sitio, string tipo, string nombre)
+        internal static Vista Nueva(Sitio sitio, string tipo, string nombre)
         {
             var r = sitio.Post("/Vistas/Nuevo", new Dictionary<string, string> { ["Nombre"] = nombre, ["Icono"] = "fa-x", ["Tipo"] = tipo }, "/Vistas");
             Assert.Equal("/Vistas", Sitio.Destino(r));
@@ -59,7 +59,7 @@ namespace EvveDor.Pico.Tests
             Assert.Contains("PruebaVISTAN" + sufijo, sitio.Get("/Vistas/Configuracion/" + vistaPagina.Id).Content.ReadAsStringAsync().Result);
             Assert.Contains("PruebaVISTAN" + sufijo, sitio.Get("/Vistas/Construccion/" + vistaPagina.Id).Content.ReadAsStringAsync().Result);
 
-            Contenido(sitio, vistaPagina, "<p id=\"contenido\">Hola " + sufijo + "</p>");
+            Contenido(sitio, vistaPagina, "@{ DataTable t = VHelper.GetQueryData(new Query(\"Usuario\").Where(\"Uname\", \"admin\").Select(\"Nombre\")).Data; }<p id=\"contenido\">Hola " + sufijo + " @t.Rows[0][\"Nombre\"]</p>");
             Assert.Contains("Hola " + sufijo, File.ReadAllText(Sitio_ + "Views/Vistas/" + vistaPagina.Nombre + ".cshtml"));
 
             var usuario = new CatalogosBiz().Obtener<Usuario>(Guid.Empty).Data;
@@ -75,6 +75,8 @@ namespace EvveDor.Pico.Tests
             File.Delete(Sitio_ + "Views/Vistas/" + vistaPagina.Nombre + ".cshtml");
             Assert.Equal("/Vistas", Sitio.Destino(sitio.Post("/Vistas/Regenerar", new Dictionary<string, string>(), "/Vistas")));
             Assert.Contains("Hola " + sufijo, File.ReadAllText(Sitio_ + "Views/Vistas/" + vistaPagina.Nombre + ".cshtml"));
+            // First request of the page: the regenerated file, without its @using lines, must still compile
+            Assert.Contains("Hola " + sufijo + " Administrador", sitio.Get("/Vistas/" + vistaPagina.Nombre).Content.ReadAsStringAsync().Result);
             Assert.Contains("IsSuccess\":true", new Sitio().Get("/Vistas/CacheUpdate").Content.ReadAsStringAsync().Result);
         }
 
