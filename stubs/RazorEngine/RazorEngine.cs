@@ -61,7 +61,7 @@ namespace RazorEngine.Templating
         public void Cache(string key, Type template) => _cache[key] = template;
     }
 
-    public interface IRazorEngineService
+    public interface IRazorEngineService : IDisposable
     {
         string RunCompile(string name, Type modelType, object model);
     }
@@ -128,6 +128,11 @@ namespace RazorEngine.Templating
             if (model != null) plantilla.Model = (dynamic)model;
             plantilla.Execute();
             return plantilla.ToString();
+        }
+
+        // Nada que liberar: los tipos compilados quedan en el CachingProvider de la configuración
+        public void Dispose()
+        {
         }
 
         private static Type Compilar(string texto, Type modelType)

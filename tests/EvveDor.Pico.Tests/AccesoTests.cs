@@ -17,7 +17,7 @@ namespace EvveDor.Pico.Tests
     // J1-J8 over HTTP on the running site
     public class AccesoTests
     {
-        private static Guid NuevoUsuario(string uname, string clave, bool activo = true)
+        internal static Guid NuevoUsuario(string uname, string clave, bool activo = true)
         {
             var id = Guid.NewGuid();
             new CatalogosBiz().Insertar(new Usuario { Id = id, Nombre = "Usuario " + uname, Uname = uname, Correo = uname + "@correo.test", TelMovil = "5550001111", EsActivo = activo, Perfil = new Guid("10000000-0000-0000-0000-000000000001"), FechaCreacion = DateTime.Now, FechaModificacion = DateTime.Now });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using EvveDor.Framework;
 using EvveDor.Pico.Biz;
 using EvveDor.Pico.Entities;
@@ -32,6 +33,7 @@ namespace EvveDor.Pico.Tests
             sitio.Post("/Reportes/Detalle", new Dictionary<string, string> { ["Id"] = reporte.Id.ToString(), ["Etiqueta"] = "Ventas del mes", ["Icono"] = "fa-money", ["EnMenu"] = "true", ["DisponibleConSesion"] = "true", ["Consulta"] = "select 1 Uno" }, detalle);
             reporte = new CatalogosBiz().Obtener<Reporte>(reporte.Id).Data;
             Assert.Equal(new object[] { "Ventas del mes", "fa-money", true, true, false, "select 1 Uno" }, new object[] { reporte.Etiqueta, reporte.Icono, reporte.EnMenu, reporte.DisponibleConSesion, reporte.DisponibleSinSesion, reporte.Consulta });
+            Assert.StartsWith("/Acceso/Login", Sitio.Destino(new Sitio().Get(detalle)));
 
             Assert.Equal(detalle, Sitio.Destino(sitio.Post("/Reportes/NuevoParametro", new Dictionary<string, string> { ["ReporteId"] = reporte.Id.ToString(), ["Etiqueta"] = "Fecha de alta", ["Tipo"] = "2", ["EsRequerido"] = "true" }, detalle)));
             sitio.Post("/Reportes/NuevoParametro", new Dictionary<string, string> { ["ReporteId"] = reporte.Id.ToString(), ["Etiqueta"] = "Región", ["Tipo"] = "0" }, detalle);
@@ -47,6 +49,18 @@ namespace EvveDor.Pico.Tests
             sitio.Post("/Reportes/EliminarParametro", new Dictionary<string, string> { ["parametroId"] = fecha.Id.ToString(), ["reporteId"] = reporte.Id.ToString() }, detalle);
             Assert.Equal(new[] { "Region" }, Parametros(reporte.Id).Select(p => p.Nombre));
 
+            // Another user, neither owner nor administrator, changes nothing of the report
+            var uname = "ajeno" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var ajenoId = AccesoTests.NuevoUsuario(uname, "clave4");
+            var ajeno = new Sitio().Login(uname, "clave4");
+            var region = Parametros(reporte.Id).Single();
+            Assert.Equal(HttpStatusCode.Forbidden, ajeno.Post("/Reportes/Detalle", new Dictionary<string, string> { ["Id"] = reporte.Id.ToString(), ["Etiqueta"] = "Otra", ["Consulta"] = "select 2 Dos" }, detalle).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, ajeno.Post("/Reportes/EliminarParametro", new Dictionary<string, string> { ["parametroId"] = region.Id.ToString(), ["reporteId"] = reporte.Id.ToString() }, detalle).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, ajeno.Post("/Reportes/CambiarAcceso", new Dictionary<string, string> { ["ReporteId"] = reporte.Id.ToString(), ["UsuarioId"] = ajenoId.ToString(), ["Acceso"] = "3" }, detalle).StatusCode);
+            Assert.Equal("select 1 Uno", new CatalogosBiz().Obtener<Reporte>(reporte.Id).Data.Consulta);
+            Assert.Single(Parametros(reporte.Id));
+            Assert.False(new CatalogosBiz().Obtener<UsuarioReporte>(x => x.ReporteId == reporte.Id && x.UsuarioId == ajenoId).IsSuccess);
+
             int Acceso(string valor)
             {
                 sitio.Post("/Reportes/CambiarAcceso", new Dictionary<string, string> { ["ReporteId"] = reporte.Id.ToString(), ["UsuarioId"] = Guid.Empty.ToString(), ["Acceso"] = valor }, detalle);
@@ -55,6 +69,9 @@ namespace EvveDor.Pico.Tests
             Assert.Equal(0, Acceso("0"));
             Assert.Equal(1, Acceso("-1"));
             Assert.Equal(3, Acceso("3"));
+            // A toggle for a user without an access row gives access 1
+            sitio.Post("/Reportes/CambiarAcceso", new Dictionary<string, string> { ["ReporteId"] = reporte.Id.ToString(), ["UsuarioId"] = ajenoId.ToString(), ["Acceso"] = "-1" }, detalle);
+            Assert.Equal(1, new CatalogosBiz().Obtener<UsuarioReporte>(x => x.ReporteId == reporte.Id && x.UsuarioId == ajenoId).Data.Acceso);
         }
 
         [Fact]

@@ -71,11 +71,14 @@ namespace EvveDor.Pico.Tests
             Cambiar(sitio, vistaPagina.Id, "PerfilId", perfil, "0");
             Cambiar(sitio, vistaPagina.Id, "PerfilId", perfil, "-1");
             Assert.Equal(1, new CatalogosBiz().Obtener<PerfilVista>(x => x.VistaId == vistaPagina.Id && x.PerfilId == perfil).Data.Acceso);
+            var perfilUsuario = new Guid("10000000-0000-0000-0000-000000000001");
+            Cambiar(sitio, vistaPagina.Id, "PerfilId", perfilUsuario, "-1");
+            Assert.Equal(1, new CatalogosBiz().Obtener<PerfilVista>(x => x.VistaId == vistaPagina.Id && x.PerfilId == perfilUsuario).Data.Acceso);
 
             File.Delete(Sitio_ + "Views/Vistas/" + vistaPagina.Nombre + ".cshtml");
             Assert.Equal("/Vistas", Sitio.Destino(sitio.Post("/Vistas/Regenerar", new Dictionary<string, string>(), "/Vistas")));
             Assert.Contains("Hola " + sufijo, File.ReadAllText(Sitio_ + "Views/Vistas/" + vistaPagina.Nombre + ".cshtml"));
-            // First request of the page: the regenerated file, without its @using lines, must still compile
+            // First request of the page: the regenerated file compiles
             Assert.Contains("Hola " + sufijo + " Administrador", sitio.Get("/Vistas/" + vistaPagina.Nombre).Content.ReadAsStringAsync().Result);
             Assert.Contains("IsSuccess\":true", new Sitio().Get("/Vistas/CacheUpdate").Content.ReadAsStringAsync().Result);
         }
@@ -136,6 +139,8 @@ namespace EvveDor.Pico.Tests
             sitio.Post("/Vistas/CambiarAcceso", new Dictionary<string, string> { ["VistaId"] = vista.Id.ToString(), ["UsuarioId"] = Guid.Empty.ToString(), ["Acceso"] = "4" }, "/Vistas/Detalle/" + vista.Id);
             Assert.Contains("nivel=4", sitio.Get("/Vistas/" + vista.Nombre).Content.ReadAsStringAsync().Result);
 
+            // Neither available with nor without session: an anonymous visitor goes to the login too
+            Assert.Equal("/Acceso/Login?ReturnUrl=%2FVistas%2F" + vista.Nombre, Sitio.Destino(new Sitio().Get("/Vistas/" + vista.Nombre)));
             vista.DisponibleConSesion = true;
             new CatalogosBiz().Actualizar(vista);
             Assert.Equal("/Acceso/Login?ReturnUrl=%2FVistas%2F" + vista.Nombre, Sitio.Destino(new Sitio().Get("/Vistas/" + vista.Nombre)));
@@ -160,15 +165,23 @@ namespace EvveDor.Pico.Tests
         {
             var sitio = new Sitio().Login();
             var api = Nueva(sitio, "API", "Api " + Guid.NewGuid().ToString("N").Substring(0, 6));
-            Contenido(sitio, api, api.Contenido.Replace("//string parametro01", "string parametro01").Replace("new Response() { IsSuccess = true }", "new Response() { IsSuccess = true, Value = parametro01.ToUpper() }"));
+            Contenido(sitio, api, api.Contenido.Replace("//string parametro01", "string parametro01").Replace("new Response() { IsSuccess = true }", "new Response() { IsSuccess = new DataTable().Rows.Count == 0, Value = parametro01.ToUpper() }"));
             var llamada = new Sitio();
-            llamada.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ExecAPI") { Content = Json("{\"View\":\"" + api.Nombre + "\",\"Parameters\":[{\"Name\":\"PARAMETRO01\",\"Value\":\"hola api\"}]}") });
-            var respuesta = JObject.Parse(llamada.Ultima);
-            Assert.True((bool)respuesta["IsSuccess"], llamada.Ultima);
-            Assert.Equal("HOLA API", (string)respuesta["Value"]);
+            // The file as saved, then as Vistas/Regenerar rewrites it: both bring the namespaces (System.Data) the content uses
+            foreach (var vez in new[] { "guardada", "regenerada" })
+            {
+                if (vez == "regenerada") sitio.Post("/Vistas/Regenerar", new Dictionary<string, string>(), "/Vistas");
+                llamada.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ExecAPI") { Content = Json("{\"View\":\"" + api.Nombre + "\",\"Parameters\":[{\"Name\":\"PARAMETRO01\",\"Value\":\"hola api\"}]}") });
+                var respuesta = JObject.Parse(llamada.Ultima);
+                Assert.True((bool)respuesta["IsSuccess"], vez + ": " + llamada.Ultima);
+                Assert.Equal("HOLA API", (string)respuesta["Value"]);
+            }
 
             var asunto = "Aviso " + Guid.NewGuid().ToString("N");
-            var r = new Sitio().Post("/Servicios/EnviarNotificacion", new Dictionary<string, string> { ["Destino"] = "cliente@correo.test", ["Asunto"] = asunto, ["Texto"] = "Pedido listo", ["Token"] = "" });
+            var notificacion = new Dictionary<string, string> { ["Destino"] = "cliente@correo.test", ["Asunto"] = asunto, ["Texto"] = "Pedido listo", ["Token"] = "" };
+            Assert.StartsWith("/Acceso/Login", Sitio.Destino(new Sitio().Post("/Servicios/EnviarNotificacion", notificacion)));
+            Assert.DoesNotContain(Directory.GetFiles("/tmp/pico-mail").Select(File.ReadAllText), c => c.Contains(asunto));
+            var r = sitio.Post("/Servicios/EnviarNotificacion", notificacion);
             Assert.Contains("\"IsSuccess\":true", new StreamReader(r.Content.ReadAsStreamAsync().Result).ReadToEnd());
             var correo = Directory.GetFiles("/tmp/pico-mail").Select(File.ReadAllText).Single(c => c.Contains(asunto));
             Assert.Contains("To: cliente@correo.test", correo);
@@ -206,12 +219,14 @@ namespace EvveDor.Pico.Tests
             Assert.Empty(Listado("Alf", 0, prop.Id));
 
             new SistemaBiz().EjecutarSQL("CREATE PROCEDURE dbo.Mayusculas @Texto nvarchar(50) AS SELECT UPPER(@Texto) AS Resultado");
-            sitio.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ObtenerDatos") { Content = Json("{\"Accion\":\"Mayusculas\",\"Parametros\":[{\"Name\":\"Texto\",\"Value\":\"abc\"}]}") });
-            Assert.Equal("ABC", (string)JObject.Parse(sitio.Ultima)["Data"][0]["Resultado"]);
+            var procedimiento = "{\"Accion\":\"Mayusculas\",\"Parametros\":[{\"Name\":\"Texto\",\"Value\":\"abc\"}]}";
+            Assert.StartsWith("/Acceso/Login", Sitio.Destino(sitio.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ObtenerDatos") { Content = Json(procedimiento) })));
+            var sesion = new Sitio().Login();
+            sesion.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ObtenerDatos") { Content = Json(procedimiento) });
+            Assert.Equal("ABC", (string)JObject.Parse(sesion.Ultima)["Data"][0]["Resultado"]);
 
             var consulta = Json("{\"Consulta\":\"select Uname from Usuario where Id = @id\",\"Parametros\":[{\"Name\":\"id\",\"Value\":\"" + Guid.Empty + "\"}]}");
             Assert.StartsWith("/Acceso/Login", Sitio.Destino(sitio.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ObtenerConsulta") { Content = consulta })));
-            var sesion = new Sitio().Login();
             sesion.Send(new HttpRequestMessage(HttpMethod.Post, "/Servicios/ObtenerConsulta") { Content = consulta });
             Assert.Equal("admin", (string)JObject.Parse(sesion.Ultima)["Data"][0]["Uname"]);
 

@@ -101,7 +101,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         //    recomendamos incluir un valor único como parte del valor de retorno.  
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public ActionResult Login(LoginModel model)
+        public ActionResult Login([Bind(Exclude = "Id")] LoginModel model)
         {
 
             var biz = new CatalogosBiz();
@@ -129,6 +129,10 @@ namespace EvveDor.Pico.WebPortal.Controllers
             {
                 model.Usuario = (model.Usuario + "@" + UrlDominio).ToLower();
             }
+            else
+            {
+                model.Usuario = model.Usuario?.ToLower();
+            }
             
             var respVU = ValidarUsuario(model);
             if (respVU.IsSuccess == true)
@@ -150,7 +154,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 }
                 respVU.Data.TipoLogin = "Local";
                 IdentitySignin(respVU.Data, null, false);
-                if (!string.IsNullOrEmpty(model.ReturnUrl))
+                if (Url.IsLocalUrl(model.ReturnUrl))
                 {
                     return Redirect(model.ReturnUrl);
                 }
@@ -246,7 +250,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                     );
                     if (respUsr.IsSuccess)
                     {
-                        if (String.IsNullOrEmpty(valores["ReturnUrl"]))
+                        if (!Url.IsLocalUrl(valores["ReturnUrl"]))
                         {
                             return RedirectToAction("Index", "Home");
                         }
@@ -264,7 +268,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 {
                     if (actUser.Data.Id.Equals(Guid.Parse(User.Identity.GetUserInformation().Id)))
                     {
-                        if (String.IsNullOrEmpty(valores["ReturnUrl"]))
+                        if (!Url.IsLocalUrl(valores["ReturnUrl"]))
                         {
                             return RedirectToAction("Index", "Home");
                         }
@@ -300,6 +304,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                                           DefaultAuthenticationTypes.ExternalCookie);
         }
 
+        [NonAction]
         public void IdentitySignin(LoginModel logOnInfo, string providerKey = null, bool isPersistent = false)
         {
             var claims = new List<Claim>();
@@ -371,7 +376,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         public ActionResult ActualizarAvatar(HttpPostedFileBase file, string hdnUsuarioId)
         {
             var biz = new CatalogosBiz();
-            var userDataResp = biz.Obtener<Usuario>(Guid.Parse(hdnUsuarioId));
+            var userDataResp = biz.Obtener<Usuario>(Guid.Parse(User.Identity.GetUserId()));
             var userData = userDataResp.Data;
 
             var base64String = "";
@@ -437,6 +442,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             return View(userDataResp.Data);
         }
 
+        [Authorize]
         [HttpPost]
         [ValidateAntiForgeryToken]
         public ActionResult CambiarClaveAcceso(string passwd01, string passwd02)
@@ -535,7 +541,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             {
                 IdentitySignout();
                 IdentitySignin(loginModel, null, false);
-                if (!string.IsNullOrEmpty(returnUrl))
+                if (Url.IsLocalUrl(returnUrl))
                 {
                     return Redirect(returnUrl);
                 }

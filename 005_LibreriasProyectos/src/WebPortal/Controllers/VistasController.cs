@@ -372,7 +372,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                         var usuarioVista = new UsuarioVista();
                         usuarioVista.UsuarioId = UsuarioId.Value;
                         usuarioVista.VistaId = VistaId;
-                        usuarioVista.Acceso = Acceso;
+                        usuarioVista.Acceso = Acceso == -1 ? 1 : Acceso;
                         usuarioVista.Id = Guid.NewGuid();
                         biz.Insertar(usuarioVista);
                     }
@@ -399,7 +399,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                         var perfilVista = new PerfilVista();
                         perfilVista.PerfilId = PerfilId.Value;
                         perfilVista.VistaId = VistaId;
-                        perfilVista.Acceso = Acceso;
+                        perfilVista.Acceso = Acceso == -1 ? 1 : Acceso;
                         perfilVista.Id = Guid.NewGuid();
                         biz.Insertar(perfilVista);
                     }
@@ -438,7 +438,10 @@ namespace EvveDor.Pico.WebPortal.Controllers
                         }
                         System.IO.File.WriteAllText(newPath,
     string.IsNullOrEmpty(contenido) ? "" :
-    contenido, Encoding.UTF8);
+    @"@using SqlKata;
+@using System.Data;
+@using EvveDor.Framework;
+" + contenido, Encoding.UTF8);
                     }
                 }
                 return RedirectToAction("Index");
@@ -460,7 +463,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 var resp = biz.Obtener<Vista>(x => x.Nombre == actionName);
                 if (!resp.Data.DisponibleSinSesion || User.Identity.IsAuthenticated)
                 {
-                    if (resp.Data.DisponibleConSesion && !User.Identity.IsAuthenticated)
+                    if (!User.Identity.IsAuthenticated)
                     {
                         //Redirijo al login con ReturnURL
                         { Response.Redirect("/Acceso/Login?ReturnUrl=%2FVistas%2F"+ actionName, false); return; }

@@ -49,6 +49,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             return RedirectToAction("Index");
         }
 
+        [Authorize]
         public ActionResult Detalle(string ID)
         {
             try
@@ -68,6 +69,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult Detalle(Reporte model)
         {
+            if (!PuedeModificar(model.Id)) return new HttpStatusCodeResult(403);
             CatalogosBiz bl = new CatalogosBiz();
             var r1 = bl.Obtener<Reporte>(model.Id);
             Reporte info = r1.Data;
@@ -89,6 +91,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         [HttpPost]
         [ValidateAntiForgeryToken]
         public ActionResult NuevoParametro(ReporteParam model) {
+            if (!PuedeModificar(model.ReporteId)) return new HttpStatusCodeResult(403);
             model.Id = Guid.NewGuid();
             model.Propietario = Guid.Parse(Extensions.GetUserInformation(User.Identity).Id);
             model.FechaCreacion = DateTime.Now;
@@ -133,6 +136,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             CatalogosBiz bl = new CatalogosBiz();
             var r1 = bl.Obtener<ReporteParam>(model.Id);
             ReporteParam info = r1.Data;
+            if (!PuedeModificar(info.ReporteId)) return new HttpStatusCodeResult(403);
 
             info.Etiqueta = model.Etiqueta;
             info.Ayuda = model.Ayuda;
@@ -148,8 +152,9 @@ namespace EvveDor.Pico.WebPortal.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult EliminarParametro(Guid parametroId, Guid reporteId)
         {
+            if (!PuedeModificar(reporteId)) return new HttpStatusCodeResult(403);
             CatalogosBiz bl = new CatalogosBiz();
-            var r1 = bl.Eliminar<ReporteParam>(x => x.Id == parametroId);
+            var r1 = bl.Eliminar<ReporteParam>(x => x.Id == parametroId && x.ReporteId == reporteId);
 
             return RedirectToAction("Detalle", new { ID = reporteId });
         }
@@ -159,6 +164,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult CambiarAcceso(Guid ReporteId,Guid UsuarioId,int Acceso)
         {
+            if (!PuedeModificar(ReporteId)) return new HttpStatusCodeResult(403);
             try
             {
                 CatalogosBiz bl = new CatalogosBiz();
@@ -180,7 +186,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                     UsuarioReporte info = new UsuarioReporte();
                     info.UsuarioId = UsuarioId;
                     info.ReporteId = ReporteId;
-                    info.Acceso = Acceso;
+                    info.Acceso = Acceso == -1 ? 1 : Acceso;
                     info.Id = Guid.NewGuid();
 
                     var r2 = bl.Insertar(info);
@@ -191,6 +197,14 @@ namespace EvveDor.Pico.WebPortal.Controllers
             {
                 return RedirectToAction("Index");
             }
+        }
+
+        // Solo el propietario del reporte o un administrador lo modifican
+        private bool PuedeModificar(Guid reporteId)
+        {
+            var reporte = new CatalogosBiz().Obtener<Reporte>(reporteId).Data;
+            var usuario = Extensions.GetUserInformation(User.Identity);
+            return reporte != null && (usuario.EsAdministrador || reporte.Propietario == Guid.Parse(usuario.Id));
         }
 
         [Authorize]

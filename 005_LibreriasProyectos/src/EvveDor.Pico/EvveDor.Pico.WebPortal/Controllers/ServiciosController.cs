@@ -90,6 +90,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         }
 
         // Obtener Datos de un SP generico
+        [Authorize]
         [HttpPost]
         public string ObtenerDatos(String Accion, List<GlobalItem> Parametros)
         {
@@ -166,7 +167,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             try
             {
                 string folder = "Vistas";
-                string vista = request.View;
+                string vista = Path.GetFileName(request.View);
                 
                 // Ejecutar Accion
                 string getResult = "@EvveDor.Pico.WebPortal.HtmlHelpers.CreateApiResponse(resultado)";
@@ -186,8 +187,11 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 };
 
                 var template = folder + '/' + vista + ".cshtml";
-                var tpls = RazorEngineService.Create(config);
-                var ret = tpls.RunCompile(template, request.GetType(), request);
+                string ret;
+                using (var tpls = RazorEngineService.Create(config))
+                {
+                    ret = tpls.RunCompile(template, request.GetType(), request);
+                }
 
                 ret = ret.Replace("\n", "");
                 ret = ret.Replace("\r", "");
@@ -201,6 +205,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         }
 
         // Enviar Notificacion
+        [Authorize]
         [HttpPost]
         public string EnviarNotificacion(String Destino,String Asunto,String Texto,String Token)
         {
