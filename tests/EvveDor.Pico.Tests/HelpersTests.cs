@@ -53,37 +53,50 @@ namespace EvveDor.Pico.Tests
             Assert.True(error.IsException);
             Assert.Equal("no encontrado", error.Data);
             Assert.Contains("404", error.Message);
+            // An error page that is not JSON is a failed response too
+            var pagina = VHelper.RequestRESTAPI("http://127.0.0.1:8080/NoHayPagina", "GET", null, "text/html", null);
+            Assert.True(pagina.IsException);
+            Assert.Contains("404", pagina.Message);
         }
 
         [Fact]
         public void TemporaryDataFromXlsxAndCsv()
         {
-            var ms = new MemoryStream();
-            using (var libro = SpreadsheetDocument.Create(ms, SpreadsheetDocumentType.Workbook))
+            string Libro(params string[][] filas)
             {
-                var parte = libro.AddWorkbookPart();
-                parte.Workbook = new Workbook();
-                var textos = parte.AddNewPart<SharedStringTablePart>();
-                textos.SharedStringTable = new SharedStringTable(new[] { "Producto", "Cantidad", "Pan", "Leche" }.Select(t => new SharedStringItem(new Text(t))));
-                var hoja = parte.AddNewPart<WorksheetPart>();
-                Cell Texto(string celda, int indice) => new Cell { CellReference = celda, DataType = CellValues.SharedString, CellValue = new CellValue(indice.ToString()) };
-                Cell Numero(string celda, int valor) => new Cell { CellReference = celda, CellValue = new CellValue(valor.ToString()) };
-                hoja.Worksheet = new Worksheet(new SheetData(
-                    new Row(Texto("A1", 0), Texto("B1", 1)) { RowIndex = 1 },
-                    new Row(Texto("A2", 2), Numero("B2", 3)) { RowIndex = 2 },
-                    new Row(Texto("A3", 3), Numero("B3", 5)) { RowIndex = 3 }));
-                parte.Workbook.AppendChild(new Sheets(new Sheet { Id = parte.GetIdOfPart(hoja), SheetId = 1, Name = "Hoja1" }));
+                var ms = new MemoryStream();
+                using (var libro = SpreadsheetDocument.Create(ms, SpreadsheetDocumentType.Workbook))
+                {
+                    var parte = libro.AddWorkbookPart();
+                    parte.Workbook = new Workbook();
+                    var textos = parte.AddNewPart<SharedStringTablePart>();
+                    var lista = filas.SelectMany(f => f).Distinct().ToList();
+                    textos.SharedStringTable = new SharedStringTable(lista.Select(t => new SharedStringItem(new Text(t))));
+                    var hoja = parte.AddNewPart<WorksheetPart>();
+                    // Text cells as shared strings, numbers as values
+                    Cell Celda(string valor, int columna, int fila) => int.TryParse(valor, out _)
+                        ? new Cell { CellReference = (char)('A' + columna) + fila.ToString(), CellValue = new CellValue(valor) }
+                        : new Cell { CellReference = (char)('A' + columna) + fila.ToString(), DataType = CellValues.SharedString, CellValue = new CellValue(lista.IndexOf(valor).ToString()) };
+                    hoja.Worksheet = new Worksheet(new SheetData(filas.Select((f, i) => new Row(f.Select((v, c) => Celda(v, c, i + 1))) { RowIndex = (uint)(i + 1) })));
+                    parte.Workbook.AppendChild(new Sheets(new Sheet { Id = parte.GetIdOfPart(hoja), SheetId = 1, Name = "Hoja1" }));
+                }
+                return Convert.ToBase64String(ms.ToArray());
             }
-            var proceso = "xlsx" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            Assert.True(VHelper.LoadTempData(proceso, Convert.ToBase64String(ms.ToArray()), true, 1, FileType.XLSX).IsSuccess);
-            var filas = new CatalogosBiz().ObtenerLista<DatosTemporales>(x => x.NombreProceso == proceso).Data.OrderBy(x => x.Secuencia).ToList();
-            Assert.Equal(new[] { "Pan:3", "Leche:5" }, filas.Select(f => f.D01 + ":" + f.D02));
+            string[] encabezado = { "Producto", "Cantidad" }, pan = { "Pan", "3" }, leche = { "Leche", "5" };
+            // The header in the first row (firstRow 1, or the default), then after a title row (firstRow 2)
+            foreach (var (archivo, primera) in new[] { (Libro(encabezado, pan, leche), 1), (Libro(encabezado, pan, leche), 0), (Libro(new[] { "Inventario" }, encabezado, pan, leche), 2) })
+            {
+                var proceso = "xlsx" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                Assert.True(VHelper.LoadTempData(proceso, archivo, true, primera, FileType.XLSX).IsSuccess);
+                var filas = new CatalogosBiz().ObtenerLista<DatosTemporales>(x => x.NombreProceso == proceso).Data.OrderBy(x => x.Secuencia).ToList();
+                Assert.Equal(new[] { "Pan:3", "Leche:5" }, filas.Select(f => f.D01 + ":" + f.D02));
+            }
 
-            proceso = "csv" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var procesoCsv = "csv" + Guid.NewGuid().ToString("N").Substring(0, 6);
             var csv = "Nombre,Direccion\nAna,\"Calle 1, Centro\"\nLuis,Norte\n";
-            Assert.Equal(2, VHelper.LoadTempData(proceso, Convert.ToBase64String(Encoding.UTF8.GetBytes(csv)), true, 1, FileType.CSV, ',').Code);
-            filas = new CatalogosBiz().ObtenerLista<DatosTemporales>(x => x.NombreProceso == proceso).Data.OrderBy(x => x.Secuencia).ToList();
-            Assert.Equal(new[] { "Ana|Calle 1, Centro", "Luis|Norte" }, filas.Select(f => f.D01 + "|" + f.D02));
+            Assert.Equal(2, VHelper.LoadTempData(procesoCsv, Convert.ToBase64String(Encoding.UTF8.GetBytes(csv)), true, 1, FileType.CSV, ',').Code);
+            var filasCsv = new CatalogosBiz().ObtenerLista<DatosTemporales>(x => x.NombreProceso == procesoCsv).Data.OrderBy(x => x.Secuencia).ToList();
+            Assert.Equal(new[] { "Ana|Calle 1, Centro", "Luis|Norte" }, filasCsv.Select(f => f.D01 + "|" + f.D02));
         }
 
         [Fact]

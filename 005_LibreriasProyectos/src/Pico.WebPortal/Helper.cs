@@ -148,9 +148,21 @@ namespace EvveDor.Pico.WebPortal
                 respuesta.IsException = true;
                 if (exception.Response != null)
                 {
-                    var responseText = new StreamReader(exception.Response.GetResponseStream()).ReadToEnd();
-                    dynamic error = JsonConvert.DeserializeObject(responseText);
-                    respuesta.Data = error.mensaje;
+                    using (var errorResponse = exception.Response)
+                    using (var errorReader = new StreamReader(errorResponse.GetResponseStream()))
+                    {
+                        var responseText = errorReader.ReadToEnd();
+                        try
+                        {
+                            dynamic error = JsonConvert.DeserializeObject(responseText);
+                            respuesta.Data = error.mensaje;
+                        }
+                        catch (JsonException)
+                        {
+                            // La respuesta de error no es JSON (p. ej. una página HTML): se entrega tal cual
+                            respuesta.Data = responseText;
+                        }
+                    }
                 }
                 respuesta.Message = exception.Message;
             }
@@ -163,7 +175,7 @@ namespace EvveDor.Pico.WebPortal
             {
                 new SistemaBiz().EjecutarSQL("delete from DatosTemporales where NombreProceso = '" + (procName ?? "").Replace("'", "''") + "' ");
             }
-            string tempFile = @"C:\TEMP\" + DateTime.Now.ToString("yyMMddhhmmss") + "." + Enum.GetName(typeof(FileType), fileType);
+            string tempFile = @"C:\TEMP\" + DateTime.Now.ToString("yyMMddHHmmss") + Guid.NewGuid().ToString("N") + "." + Enum.GetName(typeof(FileType), fileType);
             var bytes = Convert.FromBase64String(fileContent);
             int rowNum = 0;
             File.WriteAllBytes(tempFile, bytes);
@@ -186,7 +198,7 @@ namespace EvveDor.Pico.WebPortal
                             int rowCount = 0;
                             foreach (Row row in dataTable.Elements<Row>())
                             {
-                                if (rowCount == firstRow - 1)
+                                if (rowCount == Math.Max(firstRow - 1, 0))
                                 {
                                     // First Row - column headers
                                     int col = 0;
@@ -206,7 +218,7 @@ namespace EvveDor.Pico.WebPortal
                                         col++;
                                     }
                                 }
-                                else
+                                else if (rowCount > firstRow - 1)
                                 {
                                     // Each Rows
                                     DatosTemporales datosTemporales = new DatosTemporales();
@@ -218,7 +230,7 @@ namespace EvveDor.Pico.WebPortal
                                     datosTemporales.NombreProceso = procName;
                                     foreach (GlobalItem item in globalItems)
                                     {
-                                        var cell = worksheetPart.Worksheet.Descendants<Cell>().Where(c => c.CellReference == item.Name.Replace("1", (rowCount + 1).ToString())).FirstOrDefault();
+                                        var cell = worksheetPart.Worksheet.Descendants<Cell>().Where(c => c.CellReference == item.Name.TrimEnd("0123456789".ToCharArray()) + (rowCount + 1)).FirstOrDefault();
                                         try
                                         {
                                             value = cell.CellValue != null ? cell.CellValue.Text : "";
@@ -234,7 +246,11 @@ namespace EvveDor.Pico.WebPortal
                                     }
                                     try
                                     {
-                                        catalogosBiz.Insertar(datosTemporales);
+                                        var respInsert = catalogosBiz.Insertar(datosTemporales);
+                                        if (!respInsert.IsSuccess)
+                                        {
+                                            return respInsert;
+                                        }
                                     }
                                     catch (Exception)
                                     {
@@ -291,7 +307,11 @@ namespace EvveDor.Pico.WebPortal
                             }
                             try
                             {
-                                catalogosBiz.Insertar(datosTemporales);
+                                var respInsert = catalogosBiz.Insertar(datosTemporales);
+                                if (!respInsert.IsSuccess)
+                                {
+                                    return respInsert;
+                                }
                             }
                             catch (Exception)
                             {
