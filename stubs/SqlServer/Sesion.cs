@@ -150,8 +150,10 @@ public sealed class Sesion(TcpClient cliente, string archivo) : ISalida
             while (!lector.Fin && lector.Peek != 0x80 && lector.Peek != 0xFF)
             {
                 var n = lector.BVarChar();
-                lector.U8();
-                argumentos.Add((n, lector.Parametro()));
+                var estado = lector.U8();
+                var valor = lector.Parametro();
+                // Con la marca DEFAULT (0x02) el parámetro va sin valor: el procedimiento usa el suyo o falla
+                if ((estado & 0x02) == 0) argumentos.Add((n, valor));
             }
             _enProcedimiento = true;
             if (nombre.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))

@@ -46,7 +46,8 @@ public sealed class TSql
             var m = tipo == "FUNCTION"
                 ? Regex.Match(crear.Groups[3].Value, @"^\s*\((.*?)\)\s*RETURNS\s+\S+\s+AS\s+(.*)$", I)
                 : Regex.Match(crear.Groups[3].Value, @"^\s*\(?(.*?)\)?\s+AS\s+(.*)$", I);
-            var parametros = string.Join(",", Regex.Matches(m.Groups[1].Value, @"@(\w+)").Select(p => p.Groups[1].Value));
+            // Los parámetros de un procedimiento con valor por omisión llevan "=" al final
+            var parametros = string.Join(",", Regex.Matches(m.Groups[1].Value, @"@(\w+)([^@=]*=)?").Select(p => p.Groups[1].Value + (p.Groups[2].Success && tipo != "FUNCTION" ? "=" : "")));
             Ejecutar("INSERT OR REPLACE INTO __rutinas VALUES (@n, @t, @p, @c)", new() { ["n"] = nombre, ["t"] = tipo == "FUNCTION" ? tipo : "PROCEDURE", ["p"] = parametros, ["c"] = m.Groups[2].Value }, null);
             if (tipo == "FUNCTION") RegistrarFuncion(nombre, parametros, m.Groups[2].Value);
             return;
@@ -65,13 +66,17 @@ public sealed class TSql
             ?? throw new TSqlException("Could not find stored procedure '" + nombre + "'.");
         var declarados = rutina[0].Split(',', StringSplitOptions.RemoveEmptyEntries);
         var variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-        foreach (var p in declarados) variables[p] = DBNull.Value;
+        foreach (var p in declarados) variables[p.TrimEnd('=')] = DBNull.Value;
+        var dados = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         for (int i = 0; i < argumentos.Count; i++)
         {
-            var n = string.IsNullOrEmpty(argumentos[i].Nombre) ? (i < declarados.Length ? declarados[i] : "") : argumentos[i].Nombre.TrimStart('@');
+            var n = string.IsNullOrEmpty(argumentos[i].Nombre) ? (i < declarados.Length ? declarados[i].TrimEnd('=') : "") : argumentos[i].Nombre.TrimStart('@');
             if (!variables.ContainsKey(n)) throw new TSqlException("Procedure or function " + nombre + " has too many arguments specified.");
             variables[n] = argumentos[i].Valor;
+            dados.Add(n);
         }
+        var falta = declarados.FirstOrDefault(p => !p.EndsWith("=") && !dados.Contains(p));
+        if (falta != null) throw new TSqlException("Procedure or function '" + nombre + "' expects parameter '@" + falta + "', which was not supplied.");
         Lote(rutina[1], variables, salida);
     }
 

@@ -50,6 +50,7 @@ namespace EvveDor.Pico.Tests
             Assert.True(biz.Eliminar<ReporteParam>(x => x.ReporteId == reporte.Id).IsSuccess);
             Assert.Empty(biz.ObtenerLista<ReporteParam>(x => x.ReporteId == reporte.Id).Data);
             Assert.False(biz.Obtener<Usuario>(Guid.NewGuid()).IsSuccess);
+            Assert.False(biz.Obtener<Reporte>(Guid.NewGuid()).IsSuccess);
 
             var vista = new Vista { Id = Guid.NewGuid(), Nombre = "V1", Tipo = "TASK", HoraInicioEjecucion = new TimeSpan(8, 30, 0), FechaCreacion = DateTime.Now, FechaModificacion = DateTime.Now, Propietario = Master };
             Assert.True(biz.Insertar(vista).IsSuccess);
@@ -69,6 +70,11 @@ namespace EvveDor.Pico.Tests
             var sp = sistema.EjecutarSP("UsuariosPorPerfil", new GlobalItem("Perfil", "10000000-0000-0000-0000-000000000000"), new GlobalItem("Activo", "1"));
             Assert.True(sp.IsSuccess, sp.InnerException);
             Assert.Equal(Master, sp.Data.Rows[0]["Id"]);
+            // A null value is sent as NULL, as EjecutarSQL does
+            sistema.EjecutarSQL("CREATE PROCEDURE dbo.EsNulo @Valor nvarchar(10) AS SELECT CASE WHEN @Valor IS NULL THEN 'si' ELSE 'no' END AS Nulo");
+            var nulo = sistema.EjecutarSP("EsNulo", new GlobalItem("Valor", null));
+            Assert.True(nulo.IsSuccess, nulo.InnerException);
+            Assert.Equal("si", nulo.Data.Rows[0]["Nulo"]);
 
             sistema.EjecutarSQL("CREATE PROCEDURE dbo.Falla @Motivo nvarchar(100) AS SELECT 'ERROR', @Motivo");
             var error = sistema.EjecutarSP("Falla", new GlobalItem("Motivo", "sin saldo"));
@@ -88,6 +94,7 @@ namespace EvveDor.Pico.Tests
             var objeto = biz.Obtener<Objeto>(x => x.Nombre == nombre).Data;
             objeto.DisparadorBI = "campos.First(c => c.Name == \"Nombre\").Value = campos.First(c => c.Name == \"Nombre\").Value.ToUpper();";
             objeto.DisparadorAU = "new CatalogosBiz().Insertar(\"Logs\", Guid.Empty, new GlobalItem(\"Nombre\", \"AU \" + objeto), new GlobalItem(\"Data\", campos.First(c => c.Name == \"Id\").Value));";
+            objeto.DisparadorAI = objeto.DisparadorAU.Replace("AU ", "AI ");
             Assert.True(biz.Actualizar(objeto).IsSuccess);
 
             var id = Guid.NewGuid();
@@ -95,6 +102,12 @@ namespace EvveDor.Pico.Tests
             Assert.True(alta.IsSuccess, alta.InnerException);
             var registro = biz.Obtener<Registro>(id).Data;
             Assert.Equal("PRU-1", registro.Folio);
+            int Disparos(string tipo) => new SistemaBiz().EjecutarSQL("select * from Logs where Nombre = @n", new GlobalItem("n", tipo + " " + nombre)).Data.Rows.Count;
+            // An insert or update whose SQL fails runs no after trigger
+            Assert.False(biz.Insertar(nombre, Master, new GlobalItem("Nombre", "otro"), new GlobalItem("NoHayColumna", "x")).IsSuccess);
+            Assert.Equal(1, Disparos("AI"));
+            Assert.False(biz.Actualizar(id, new GlobalItem("NoHayColumna", "x")).IsSuccess);
+            Assert.Equal(0, Disparos("AU"));
 
             var pico = new PicoBiz();
             Assert.Equal("PRIMERO", pico.ObtenerRegistro(id).Data["Nombre"]);

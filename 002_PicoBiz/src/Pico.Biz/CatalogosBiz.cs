@@ -69,7 +69,7 @@ namespace EvveDor.Pico.Biz
                 {
                     try
                     {
-                        var campos = listaCampos;
+                        var campos = new List<GlobalItem>(listaCampos);
                         campos.Add(new GlobalItem("Id", registroId.ToString()));
                         var sistemaBiz = new SistemaBiz();
                         sistemaBiz.EjecutarCodigo(objetoDM.DisparadorBU, objetoDM.Nombre, campos.ToArray());
@@ -115,7 +115,7 @@ namespace EvveDor.Pico.Biz
 
                 var resp = new SistemaBiz().EjecutarSQL(sqlup.ToString(), param.ToArray());
 
-                if (!String.IsNullOrEmpty(objetoDM.DisparadorAU))
+                if (resp.IsSuccess && !String.IsNullOrEmpty(objetoDM.DisparadorAU))
                 {
                     try
                     {
@@ -247,7 +247,7 @@ namespace EvveDor.Pico.Biz
                     };
 
 
-                    if (!String.IsNullOrEmpty(objetoDM.DisparadorAI))
+                    if (resp.IsSuccess && !String.IsNullOrEmpty(objetoDM.DisparadorAI))
                     {
                         try
                         {

@@ -66,7 +66,7 @@ namespace EvveDor.Pico.Biz
 
                 var result = new SistemaBiz().EjecutarSQL("select * from " + registro.Data.Objeto + " where Id = '" + registroId.ToString() + "'");
 
-                if (result.IsSuccess)
+                if (result.IsSuccess && result.Data.Rows.Count > 0)
                 {
                     return new Response<DataRow>
                     {
@@ -103,7 +103,7 @@ namespace EvveDor.Pico.Biz
                 {
                     var result = new SistemaBiz().EjecutarSQL("select * from " + registro.Data.Objeto + " where Id = '" + registro.Data.Id.ToString() + "'");
 
-                    if (result.IsSuccess)
+                    if (result.IsSuccess && result.Data.Rows.Count > 0)
                     {
                         return new Response<DataRow>
                         {

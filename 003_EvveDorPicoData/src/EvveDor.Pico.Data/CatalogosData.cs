@@ -23,7 +23,7 @@ namespace EvveDor.Pico.Data
 
                         return new Response<T>()
                         {
-                            IsSuccess = true,
+                            IsSuccess = reporte != null,
                             Data = reporte as T
                         };
                     }

@@ -22,7 +22,7 @@ namespace EvveDor.Pico.Data
                     SqlParameter[] sqlParameters = parametros.Select(x => new SqlParameter()
                     {
                         ParameterName = "@" + x.Name,
-                        Value = x.Value
+                        Value = x.Value == null ? (object)System.DBNull.Value : x.Value
                     }).ToArray();
 
                     using (var con = ctx.Database.Connection)
