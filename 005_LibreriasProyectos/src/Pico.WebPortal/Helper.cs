@@ -159,7 +159,7 @@ namespace EvveDor.Pico.WebPortal
                         }
                         catch (JsonException)
                         {
-                            // La respuesta de error no es JSON (p. ej. una página HTML): se entrega tal cual
+                            // The error response is not JSON (e.g. an HTML page): hand it on as it is
                             respuesta.Data = responseText;
                         }
                     }
