@@ -83,8 +83,9 @@ namespace EvveDor.Pico.Tests
                 return Convert.ToBase64String(ms.ToArray());
             }
             string[] encabezado = { "Producto", "Cantidad" }, pan = { "Pan", "3" }, leche = { "Leche", "5" };
+            var simple = Libro(encabezado, pan, leche);
             // The header in the first row (firstRow 1, or the default), then after a title row (firstRow 2)
-            foreach (var (archivo, primera) in new[] { (Libro(encabezado, pan, leche), 1), (Libro(encabezado, pan, leche), 0), (Libro(new[] { "Inventario" }, encabezado, pan, leche), 2) })
+            foreach (var (archivo, primera) in new[] { (simple, 1), (simple, 0), (Libro(new[] { "Inventario" }, encabezado, pan, leche), 2) })
             {
                 var proceso = "xlsx" + Guid.NewGuid().ToString("N").Substring(0, 6);
                 Assert.True(VHelper.LoadTempData(proceso, archivo, true, primera, FileType.XLSX).IsSuccess);
