@@ -15,10 +15,10 @@ namespace EvveDor.Pico.Biz
             {
 
 
-                var catalosoBiz = new CatalogosBiz();
+                var catalogosBiz = new CatalogosBiz();
 
-                var objeto = catalosoBiz.Obtener<Objeto>(objetoId);
-                var usuario = catalosoBiz.Obtener<Usuario>(usuarioId);
+                var objeto = catalogosBiz.Obtener<Objeto>(objetoId);
+                var usuario = catalogosBiz.Obtener<Usuario>(usuarioId);
 
                 int usuarioPermiso = 0;
                 bool respAcceso = true;
@@ -27,7 +27,7 @@ namespace EvveDor.Pico.Biz
                 if (objeto.Data.AccesoControlado && !usuario.Data.EsMaster)
                 {
                     var objetoDM = objeto.Data;
-                    var respUO = catalosoBiz.Obtener<UsuarioObjeto>(x => x.ObjetoId == objetoDM.Id && x.UsuarioId == usuarioId);
+                    var respUO = catalogosBiz.Obtener<UsuarioObjeto>(x => x.ObjetoId == objetoDM.Id && x.UsuarioId == usuarioId);
                     respAcceso = respUO.IsSuccess;
                     if (respAcceso)
                     {

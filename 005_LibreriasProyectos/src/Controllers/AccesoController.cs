@@ -92,7 +92,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         public ActionResult Login(string ReturnUrl)
         {
             IdentitySignout();
-            var externalLogins = HttpContext.GetOwinContext().Authentication.GetExternalAuthenticationTypes();
+            HttpContext.GetOwinContext().Authentication.GetExternalAuthenticationTypes();
             if (!string.IsNullOrEmpty(ReturnUrl)){ViewBag.ReturnUrl = ReturnUrl;}
             return View();
         }
@@ -227,7 +227,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 var biz = new CatalogosBiz();
                 try
                 {
-                    var idAudit = biz.Insertar(
+                    biz.Insertar(
                         "Logs"
                         , Guid.Parse(User.Identity.GetUserInformation().Id)
                         , new GlobalItem("Nombre", "Login externo")
@@ -436,9 +436,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         [Authorize]
         public ActionResult Usuarios()
         {
-            var biz = new CatalogosBiz();
-            var gexcep = Guid.Parse("00000000-0000-0000-0000-000000000000");
-            var userDataResp = new CatalogosBiz().ObtenerLista<Usuario>(x => !x.Id.Equals(gexcep));
+            var userDataResp = new CatalogosBiz().ObtenerLista<Usuario>(x => !x.Id.Equals(Guid.Empty));
             return View(userDataResp.Data);
         }
 
@@ -449,8 +447,8 @@ namespace EvveDor.Pico.WebPortal.Controllers
         {
             if (passwd01.Equals(passwd02))
             {
-                var catBiz = new SistemaBiz();
-                catBiz.ReestablecerPasswd(Guid.Parse(User.Identity.GetUserInformation().Id), passwd01);
+                var sistemaBiz = new SistemaBiz();
+                sistemaBiz.ReestablecerPasswd(Guid.Parse(User.Identity.GetUserInformation().Id), passwd01);
             }
             return RedirectToAction("Login");
         }

@@ -26,8 +26,7 @@ namespace EvveDor.Pico.WebPortal
         {
             var compiler = new SqlServerCompiler();
             var sql = compiler.Compile(query);
-            var strSQL = sql.ToString();
-            return new SistemaBiz().EjecutarSQL(strSQL);
+            return new SistemaBiz().EjecutarSQL(sql.ToString());
         }
 
         public static Response<string> GetQueryJson(Query query)
@@ -135,11 +134,10 @@ namespace EvveDor.Pico.WebPortal
             }
             try
             {
-                var httpResponse = (HttpWebResponse)request.GetResponse();
+                var httpResponse = request.GetResponse();
                 using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                 {
-                    var resTemp = streamReader.ReadToEnd();
-                    respuesta.Data = resTemp;
+                    respuesta.Data = streamReader.ReadToEnd();
                     respuesta.IsSuccess = true;
                 }
             }
@@ -397,8 +395,7 @@ namespace EvveDor.Pico.WebPortal
             {
 
             }
-            DateTime dt = DateTime.Now.AddHours(zonaHoraria);
-            return dt;
+            return DateTime.Now.AddHours(zonaHoraria);
         }
 
         public static Response SendNotification(string uId, string title, string message, string fieldToken, bool email = true, bool sms = false, bool push = false)

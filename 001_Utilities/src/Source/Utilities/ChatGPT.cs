@@ -14,8 +14,7 @@ namespace EvveDor.Utilities
                 : new ChatClient("gpt-3.5-turbo", new System.ClientModel.ApiKeyCredential(APIKEY), new OpenAIClientOptions { Endpoint = new System.Uri(endpoint) });
             ChatCompletion choice = client.CompleteChat(sentence);
             var content = choice.Content[0].Text;
-            var res = new Response { IsSuccess = true, Value = content };
-            return res;
+            return new Response { IsSuccess = true, Value = content };
         }
     }
 }

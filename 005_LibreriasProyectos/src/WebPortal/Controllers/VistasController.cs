@@ -258,7 +258,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 view.UsarComoInicio = model.UsarComoInicio;
             }
 
-            var respUpd = biz.Actualizar(view);
+            biz.Actualizar(view);
             resp = biz.Obtener<Vista>(model.Id);
             return View(resp.Data);
         }

@@ -45,7 +45,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 model.Consulta = "Select 'OK' Reporte";
             }
 
-            var r1 = new CatalogosBiz().Insertar(model);
+            new CatalogosBiz().Insertar(model);
             return RedirectToAction("Index");
         }
 
@@ -81,7 +81,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             info.DisponibleSinSesion = model.DisponibleSinSesion;
             info.Consulta = model.Consulta;
 
-            var r2 = bl.Actualizar(info);
+            bl.Actualizar(info);
 
             r1 = bl.Obtener<Reporte>(model.Id);
             return View(r1.Data);
@@ -123,7 +123,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                 }
             }
 
-            var r1 = new CatalogosBiz().Insertar(model);
+            new CatalogosBiz().Insertar(model);
 
             return RedirectToAction("Detalle", new { ID = model.ReporteId });
         }
@@ -142,7 +142,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
             info.Ayuda = model.Ayuda;
             info.Secuencia = model.Secuencia;
 
-            var r2 = bl.Actualizar(info);
+            bl.Actualizar(info);
 
             return RedirectToAction("Detalle", new { ID = model.ReporteId });
         }
@@ -154,7 +154,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
         {
             if (!PuedeModificar(reporteId)) return new HttpStatusCodeResult(403);
             CatalogosBiz bl = new CatalogosBiz();
-            var r1 = bl.Eliminar<ReporteParam>(x => x.Id == parametroId && x.ReporteId == reporteId);
+            bl.Eliminar<ReporteParam>(x => x.Id == parametroId && x.ReporteId == reporteId);
 
             return RedirectToAction("Detalle", new { ID = reporteId });
         }
@@ -178,7 +178,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                     {
                         info.Acceso = Acceso;
                     }
-                    var r2 = bl.Actualizar(info);
+                    bl.Actualizar(info);
                     
                 }
                 else
@@ -189,7 +189,7 @@ namespace EvveDor.Pico.WebPortal.Controllers
                     info.Acceso = Acceso == -1 ? 1 : Acceso;
                     info.Id = Guid.NewGuid();
 
-                    var r2 = bl.Insertar(info);
+                    bl.Insertar(info);
                 }
                 return RedirectToAction("Detalle", new { ID = ReporteId });
             }

@@ -20,8 +20,7 @@ namespace EvveDor.Pico.WebPortal
     {
         public static Response<SFLoginResultModel> Autenticar(string consumerkey, string consumersecret, string username, string password, string sfUrl)
         {
-            Response<SFLoginResultModel> result = AutentricarAsync(consumerkey, consumersecret, username, password, sfUrl).Result;
-            return result;
+            return AutenticarAsync(consumerkey, consumersecret, username, password, sfUrl).Result;
         }
 
         public static Response<SFLoginResultModel> Autenticar()
@@ -31,19 +30,15 @@ namespace EvveDor.Pico.WebPortal
             string username = System.Configuration.ConfigurationManager.AppSettings["p_st_s_SF Username"];
             string password = System.Configuration.ConfigurationManager.AppSettings["p_st_s_SF Password"];
             string sfUrl = System.Configuration.ConfigurationManager.AppSettings["p_st_s_SF Url"];
-            Response<SFLoginResultModel> result = AutentricarAsync(consumerkey, consumersecret, username, password, sfUrl).Result;
-            return result;
+            return AutenticarAsync(consumerkey, consumersecret, username, password, sfUrl).Result;
         }
 
-        private static async Task<Response<SFLoginResultModel>> AutentricarAsync(string consumerkey, string consumersecret, string username, string password, string sfUrl)
+        private static async Task<Response<SFLoginResultModel>> AutenticarAsync(string consumerkey, string consumersecret, string username, string password, string sfUrl)
         {
             try
             {
                 AuthenticationClient auth = new AuthenticationClient("v36.0");
                 await auth.UsernamePasswordAsync(consumerkey, consumersecret, username, password, sfUrl).ConfigureAwait(false);
-                string instanceUrl = auth.InstanceUrl;
-                string accessToken = auth.AccessToken;
-                string apiVersion = auth.ApiVersion;
                 return new Response<SFLoginResultModel> { IsSuccess = true, Data = new SFLoginResultModel { InstanceUrl = auth.InstanceUrl, AccessToken = auth.AccessToken, ApiVersion = auth.ApiVersion} };
             }
             catch (ForceAuthException ex)
@@ -126,7 +121,7 @@ namespace EvveDor.Pico.WebPortal
                     {
                         var t = Task.Run(async () =>
                         {
-                            var resp = await client.UpdateAsync(objeto, id, item);
+                            await client.UpdateAsync(objeto, id, item);
                         });
                         t.Wait();
                         processidx += 1;
@@ -196,7 +191,7 @@ namespace EvveDor.Pico.WebPortal
             {
                 foreach (var item in data)
                 {
-                    var result = await client.CreateAsync(objeto, item);
+                    await client.CreateAsync(objeto, item);
                 }
             });
             t.Wait();
@@ -224,21 +219,21 @@ namespace EvveDor.Pico.WebPortal
             ForceClient client = new ForceClient(authModel.Data.InstanceUrl, authModel.Data.AccessToken, authModel.Data.ApiVersion);
 
             string objdescriptionRes = "";
-            var listREsp = new List<ObjectDescription>();
+            var listResp = new List<ObjectDescription>();
 
             foreach (GlobalItem item in objetos)
             {
                 var t = Task.Run(async () =>
                 {
                     var objdescription = await client.DescribeAsync<ObjectDescription>(item.Name);
-                    listREsp.Add(objdescription);
+                    listResp.Add(objdescription);
                     objdescriptionRes = objdescriptionRes + JsonConvert.SerializeObject(objdescription) + "|";
                 });
                 t.Wait();
             }
 
             
-            return new Response<List<ObjectDescription>> { Data= listREsp,  IsSuccess = true, Value= objdescriptionRes };
+            return new Response<List<ObjectDescription>> { Data= listResp,  IsSuccess = true, Value= objdescriptionRes };
         }
 
 
@@ -284,8 +279,8 @@ namespace EvveDor.Pico.WebPortal
             {
 
 
-                var jornalLinq = data.Value<JObject>();
-                foreach (JProperty column in jornalLinq.Properties())
+                var jsonLinq = data.Value<JObject>();
+                foreach (JProperty column in jsonLinq.Properties())
                 {
                     // Only include JValue types
                     if (column.Value is JValue)
