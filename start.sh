@@ -6,13 +6,13 @@ set -euo pipefail
 cd "$(dirname "$0")"
 raiz=$(pwd)
 datos=$(mkdir -p "${PICO_DATA:-.pico}" && cd "${PICO_DATA:-.pico}" && pwd)
-sitio=$raiz/005_LibreriasProyectos/src/EvveDor.Pico/EvveDor.Pico.WebPortal
+sitio=$raiz/src/EvveDor.Pico.WebPortal
 [ "${PICO_NO_BUILD:-}" ] || dotnet build EvveDor.Pico.sln -v q -nologo
 mkdir -p "$datos/tmp" /tmp/pico-mail "$sitio/Views/Vistas" "$sitio/Views/Objetos"
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; wait' EXIT
 trap 'exit 0' INT TERM
-dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 1433 "$datos/pico.db" 003_EvveDorPicoData/src/EvveDor.Pico.Data/Pico_Dev.sql > "$datos/sqlserver.log" 2>&1 &
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 1433 "$datos/pico.db" src/EvveDor.Pico.Data/Pico_Dev.sql > "$datos/sqlserver.log" 2>&1 &
 pids+=($!)
 dotnet stubs/Gateways/bin/Debug/net10.0/Gateways.dll 8090 > "$datos/gateways.log" 2>&1 &
 pids+=($!)

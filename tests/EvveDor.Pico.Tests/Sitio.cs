@@ -15,7 +15,7 @@ namespace EvveDor.Pico.Tests
     {
         public const string Base = "http://127.0.0.1:8080";
         // The site root in this checkout (the tests run from bin/Debug/net48)
-        public static readonly string Raiz = System.IO.Path.GetFullPath("../../../../../005_LibreriasProyectos/src/EvveDor.Pico/EvveDor.Pico.WebPortal/");
+        public static readonly string Raiz = System.IO.Path.GetFullPath("../../../../../src/EvveDor.Pico.WebPortal/");
         private readonly HttpClient _http;
         public string Ultima { get; private set; } = "";
 
