@@ -14,7 +14,7 @@ using Xunit;
 
 namespace EvveDor.Pico.Tests
 {
-    // J1-J8 over HTTP on the running site
+    // Sign-in, sign-out, account, passwords, users and home pages over HTTP on the running site
     public class AccesoTests
     {
         internal static Guid NuevoUsuario(string uname, string clave, bool activo = true)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace EvveDor.Pico.Tests
 {
-    // J17 against the SQL Server stand-in that test.sh starts
+    // Business and data layer against the SQL Server stand-in that test.sh starts
     public class DataTests
     {
         private static readonly Guid Master = Guid.Empty;

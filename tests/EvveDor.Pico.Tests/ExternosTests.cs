@@ -11,7 +11,7 @@ using Xunit;
 
 namespace EvveDor.Pico.Tests
 {
-    // J19-J21 and the captcha branch of J1, against the stand-ins
+    // Salesforce, ChatGPT, the WCF connector and the captcha branch of the login, against the stand-ins
     public class ExternosTests
     {
         [Fact]

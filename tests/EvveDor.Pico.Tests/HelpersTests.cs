@@ -16,7 +16,7 @@ using Query = SqlKata.Query;
 
 namespace EvveDor.Pico.Tests
 {
-    // J18: the helpers the program's Razor pages call, on the database and the gateways that test.sh starts
+    // The helpers the program's Razor pages call, on the database and the gateways that test.sh starts
     public class HelpersTests
     {
         [Fact]

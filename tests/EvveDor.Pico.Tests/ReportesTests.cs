@@ -9,7 +9,7 @@ using Xunit;
 
 namespace EvveDor.Pico.Tests
 {
-    // J15-J16 over HTTP on the running site
+    // Reports administration and report runs over HTTP on the running site
     public class ReportesTests
     {
         private static Reporte Crear(Sitio sitio, string etiqueta)

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace EvveDor.Pico.Tests
 {
-    // J9-J14 over HTTP on the running site
+    // Views administration, dynamic pages, actions, data services, API views and notifications over HTTP on the running site
     public class VistasTests
     {
         private static readonly string Sitio_ = Sitio.Raiz;
